@@ -507,7 +507,7 @@ namespace TELTENO {
 		   // activeLine 0 or 1 maps to channel 1 or 2.
 		   int chindex = (int)(factoryFFT.activeLine) + 1;
 		   // Dragging has no effect while the whole EQ of this channel is bypassed.
-		   if (XCoreData.coreData.isWholeEQBypass ( chindex - 1 ))
+		   if (XCoreData.coreData.isWholeEQBypass ( chindex ))
 			   return;
 
 

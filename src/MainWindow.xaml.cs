@@ -1386,7 +1386,7 @@ namespace TELTENO
         {
             var msRadio = sender as RadioButton;
             string strval = msRadio.Name.Substring(msRadio.Name.Length - 1, 1);
-            int nval = delaySlider.Maximum - delaySlider.ValueNum;
+            int nval = delaySlider.ValueNum;
             updateDelay(nval, false);
         }
 

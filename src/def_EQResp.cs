@@ -55,6 +55,47 @@ namespace TELTENO
     }
 
     /// <summary>
+    /// Holds one EQ band's settings as raw indices: filter type, FreqTable index, EqGain index, Q
+    /// table index and bypass. All fields start at zero.
+    /// </summary>
+    public class EQEdit
+    {
+        public byte eq_byPass;
+        public byte eq_Filterindex;
+        public int eq_freqindex;
+        public byte eq_gainindex;
+        public byte eq_qfactorindex;
+
+        public EQEdit()
+        {
+            clearData();
+        }
+
+        public void clearData()
+        {
+            eq_byPass = 0;
+            eq_Filterindex = 0;
+            eq_freqindex = 0;
+            eq_gainindex = 0;
+            eq_qfactorindex = 0;
+        }
+        /// <summary>
+        /// Writes one tab-separated line to debug output only.
+        /// </summary>
+        public void showEQEdit()
+        {
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            sb.Append(String.Format("eq filter index {0} \t", eq_Filterindex));
+            sb.Append(String.Format("eq freq index is :{0}\t", eq_freqindex));
+            sb.Append(String.Format("eq gain index is :{0}\t", eq_gainindex));
+            sb.Append(String.Format("eq q index is :{0}\t", eq_qfactorindex));
+            sb.Append(String.Format("eq bypass index is :{0}\t", eq_byPass));
+
+            System.Diagnostics.Debug.WriteLine(sb.ToString());
+        }
+    }
+
+    /// <summary>
     /// 通道 类包括通道增益 延时 相位 Mute 全部Bypass 均衡，以及压缩器
     /// </summary>
     public class CHEdit

@@ -80,28 +80,12 @@ namespace CommLibrary
 
         public override void disConnect()
         {
-            SerialPort serial;
-            lock (sync)
-            {
-                serial = port;
-            }
-            if (serial != null)
-            {
-                close(serial, true);
-            }
+            close(port, true);
         }
 
         public override void clear()
         {
-            SerialPort serial;
-            lock (sync)
-            {
-                serial = port;
-            }
-            if (serial != null)
-            {
-                close(serial, false);
-            }
+            close(port, false);
         }
 
         private void readAvailable(SerialPort serial)
@@ -131,12 +115,12 @@ namespace CommLibrary
             raiseReceive(PortIndex, serial.PortName, chunk, count);
         }
 
-        // Closes serial if it is still the current port; only the first caller notifies.
+        // Closes serial if it is still the current port; only the first caller notifies; null does nothing.
         private void close(SerialPort serial, bool notify)
         {
             lock (sync)
             {
-                if (port != serial)
+                if (serial == null || port != serial)
                 {
                     return;
                 }

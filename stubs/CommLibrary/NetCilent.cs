@@ -111,28 +111,12 @@ namespace CommLibrary
 
         public override void disConnect()
         {
-            TcpClient client;
-            lock (sync)
-            {
-                client = tcp;
-            }
-            if (client != null)
-            {
-                close(client, true);
-            }
+            close(tcp, true);
         }
 
         public override void clear()
         {
-            TcpClient client;
-            lock (sync)
-            {
-                client = tcp;
-            }
-            if (client != null)
-            {
-                close(client, false);
-            }
+            close(tcp, false);
         }
 
         private void readLoop(TcpClient client, string ip)
@@ -164,13 +148,13 @@ namespace CommLibrary
             close(client, true);
         }
 
-        // Closes client if it is still the current connection; only the first caller notifies.
+        // Closes client if it is still the current connection; only the first caller notifies; null does nothing.
         private void close(TcpClient client, bool notify)
         {
             string ip;
             lock (sync)
             {
-                if (tcp != client)
+                if (client == null || tcp != client)
                 {
                     return;
                 }

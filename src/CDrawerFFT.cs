@@ -1,3 +1,4 @@
+using System.Windows;
 using Lib.Controls;
 
 namespace TELTENO
@@ -18,12 +19,11 @@ namespace TELTENO
         }
 
         /// <summary>
-        /// Draws the channels of the window in use: 1 and 2 while the factory window is shown,
-        /// else channel 0.
+        /// Draws the channels of the drawer's window: 1 and 2 in the factory window, else channel 0.
         /// </summary>
         public void drawEQ()
         {
-            if (!FinalConst.isshowfactory)
+            if (!(Window.GetWindow(drawer) is FacotryWindow))
             {
                 drawCH0EQ();
                 return;

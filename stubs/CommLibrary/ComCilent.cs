@@ -8,9 +8,6 @@ namespace CommLibrary
 {
     public class ComCilent : Cilent
     {
-        // A serial client has no index of its own; it reports 0 as indexSocket.
-        private const int PortIndex = 0;
-
         public static ComCilent comCilent;
 
         public int conPort = 57600;
@@ -42,7 +39,7 @@ namespace CommLibrary
             {
                 port = serial;
             }
-            raiseConnected(PortIndex, portName);
+            raiseConnected(indexOf(portName), portName);
         }
 
         public override void sendByte(byte[] data)
@@ -112,7 +109,13 @@ namespace CommLibrary
                 // The port was closed meanwhile.
                 return;
             }
-            raiseReceive(PortIndex, serial.PortName, chunk, count);
+            raiseReceive(indexOf(serial.PortName), serial.PortName, chunk, count);
+        }
+
+        // DeviceScaner lists the serial ports first, so a port's search-list index is its position here; 0 if absent.
+        private static int indexOf(string portName)
+        {
+            return Math.Max(0, Array.IndexOf(SerialPort.GetPortNames(), portName));
         }
 
         // Closes serial if it is still the current port; only the first caller notifies; null does nothing.
@@ -140,7 +143,7 @@ namespace CommLibrary
             }
             if (notify)
             {
-                raiseDisconnect(PortIndex, serial.PortName);
+                raiseDisconnect(indexOf(serial.PortName), serial.PortName);
             }
         }
     }

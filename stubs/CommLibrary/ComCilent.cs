@@ -49,7 +49,7 @@ namespace CommLibrary
             {
                 serial = port;
             }
-            if (serial == null || data == null)
+            if (serial == null)
             {
                 return;
             }

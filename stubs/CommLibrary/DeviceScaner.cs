@@ -118,11 +118,6 @@ namespace CommLibrary
                         Debug.WriteLine("DeviceScaner: receive failed: " + ex.Message);
                     }
                 }
-                int wait = (int)(end - DateTime.Now).TotalMilliseconds;
-                if (wait > 0)
-                {
-                    Thread.Sleep(wait);
-                }
                 raise(onUDPStopScanEvent);
             }
         }

@@ -83,7 +83,7 @@ namespace CommLibrary
             {
                 client = tcp;
             }
-            if (client == null || data == null)
+            if (client == null)
             {
                 return;
             }

@@ -9,7 +9,6 @@
 // EqGain indices under the mouse (qindex -100); the wheel over one raises it with freqindex -101
 // and the next QVFactorTable index.
 using System;
-using System.Globalization;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -30,10 +29,10 @@ namespace Lib.Controls
         private const double Decades = 3.0;          // 20 Hz .. 20 kHz
         private const double DbMin = -30.0;
         private const double DbMax = 20.0;
-        private const double PadLeft = 30.0;
+        private const double PadLeft = 8.0;
         private const double PadRight = 8.0;
         private const double PadTop = 8.0;
-        private const double PadBottom = 16.0;
+        private const double PadBottom = 8.0;
         private const double PointRadius = 5.0;
         private const double HitRadius = 8.0;
 
@@ -41,7 +40,6 @@ namespace Lib.Controls
         private static readonly Pen MinorPen = CLed.Frozen(new Pen(new SolidColorBrush(Color.FromRgb(0x38, 0x38, 0x38)), 1.0));
         private static readonly Pen MajorPen = CLed.Frozen(new Pen(new SolidColorBrush(Color.FromRgb(0x60, 0x60, 0x60)), 1.0));
         private static readonly Brush[] LineBrushes = new Brush[] { Brushes.Gold, Brushes.DeepSkyBlue };
-        private static readonly Typeface LabelFace = new Typeface("Segoe UI");
 
         private readonly EQParam[,] bands = new EQParam[2, FFTConstaint.CEQ_MAX];
         private readonly bool[,] draggable = new bool[2, FFTConstaint.CEQ_MAX];
@@ -232,26 +230,13 @@ namespace Lib.Controls
                     bool major = (m == 1 || m == 2 || m == 5);
                     double x = XOf(r, f);
                     dc.DrawLine(major ? MajorPen : MinorPen, new Point(x, r.Top), new Point(x, r.Bottom));
-                    if (major)
-                    {
-                        string text = (f >= 1000.0) ? (f / 1000.0).ToString(CultureInfo.InvariantCulture) + "k" : f.ToString(CultureInfo.InvariantCulture);
-                        DrawLabel(dc, text, new Point(x, r.Bottom + 1), 0.5);
-                    }
                 }
             }
             for (double db = DbMin; db <= DbMax; db += 10.0)
             {
                 double y = YOf(r, db);
                 dc.DrawLine(MajorPen, new Point(r.Left, y), new Point(r.Right, y));
-                DrawLabel(dc, db.ToString("+0;-0;0", CultureInfo.InvariantCulture), new Point(r.Left - 3, y - 6), 1.0);
             }
-        }
-
-        private void DrawLabel(DrawingContext dc, string text, Point at, double alignX)
-        {
-            FormattedText ft = new FormattedText(text, CultureInfo.InvariantCulture, FlowDirection.LeftToRight,
-                LabelFace, 9.0, Brushes.Silver, VisualTreeHelper.GetDpi(this).PixelsPerDip);
-            dc.DrawText(ft, new Point(at.X - ft.Width * alignX, at.Y));
         }
 
         private void DrawLine(DrawingContext dc, Rect r, int line)
@@ -291,8 +276,6 @@ namespace Lib.Controls
                 Point c = PointOf(r, line, b);
                 Brush fill = draggable[line, b] ? LineBrushes[line] : null;
                 dc.DrawEllipse(fill, pen, c, PointRadius, PointRadius);
-                if (active)
-                    DrawLabel(dc, (b + 1).ToString(CultureInfo.InvariantCulture), new Point(c.X, c.Y - PointRadius - 12), 0.5);
             }
         }
 

@@ -73,7 +73,6 @@ namespace TELTENO.Tests
         /// </summary>
         public static byte[] PayloadOf(byte[] frame, int cmd)
         {
-            Assert.Equal(Frame(cmd, 0x1000, new byte[frame.Length - 14]).Length, frame.Length);
             byte[] payload = new byte[frame.Length - 14];
             Array.Copy(frame, 11, payload, 0, payload.Length);
             Assert.Equal(Frame(cmd, 0x1000, payload), frame);

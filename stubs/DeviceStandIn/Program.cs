@@ -2,6 +2,8 @@
 // jobs can run without hardware. It keeps the three 70-byte channel scenes (layout of
 // XCoreData.getChanelSenceData), the device name and the password, answers each frame as
 // MainWindow.convertData expects, and answers the device search ("SCAN" on UDP 5001) with its MAC.
+// While a connection has the power meter on, it sends that connection a level meter frame (13)
+// about twice a second: a full-scale test signal through channel 0's gain, 0 while muted.
 // It prints one line per frame it receives.
 //
 // Start: mono stubs/DeviceStandIn/bin/Debug/net48/DeviceStandIn.exe [tcp port, default 5000]
@@ -171,9 +173,16 @@ namespace DeviceStandIn
             Console.WriteLine("{0} connected", peer);
             List<byte> frame = new List<byte>();
             byte[] buf = new byte[4096];
+            // Keeps the meter thread's frames and the replies whole; guards meterOn and open too.
+            object writeLock = new object();
+            bool meterOn = false;
+            bool open = true;
             try
             {
                 NetworkStream stream = client.GetStream();
+                Thread meter = new Thread(() => MeterLoop(stream, writeLock, () => open, () => meterOn));
+                meter.IsBackground = true;
+                meter.Start();
                 int n;
                 while ((n = stream.Read(buf, 0, buf.Length)) > 0)
                 {
@@ -183,8 +192,14 @@ namespace DeviceStandIn
                         {
                             byte[] reply = Handle(frame.ToArray());
                             frame.Clear();
-                            if (reply != null)
+                            if (reply == null)
+                                continue;
+                            lock (writeLock)
+                            {
                                 stream.Write(reply, 0, reply.Length);
+                                if (reply[10] == 12 && reply.Length > 14)
+                                    meterOn = reply[11] == 1;
+                            }
                         }
                     }
                 }
@@ -193,8 +208,52 @@ namespace DeviceStandIn
             {
                 Console.WriteLine("{0}: {1}", peer, ex.Message);
             }
+            lock (writeLock)
+            {
+                open = false;
+            }
             client.Close();
             Console.WriteLine("{0} disconnected", peer);
+        }
+
+        static void MeterLoop(NetworkStream stream, object writeLock, Func<bool> open, Func<bool> meterOn)
+        {
+            try
+            {
+                while (true)
+                {
+                    Thread.Sleep(500);
+                    byte[] meter = MakeFrame(13, new byte[] { MeterLevel() });
+                    lock (writeLock)
+                    {
+                        if (!open())
+                            return;
+                        if (meterOn())
+                            stream.Write(meter, 0, meter.Length);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                // The connection is gone; Serve reports it.
+            }
+        }
+
+        // The test signal at full scale through channel 0's gain (0-120), as 0-100; 0 while muted.
+        static byte MeterLevel()
+        {
+            lock (stateLock)
+            {
+                byte[] s = scenes[0];
+                return (byte)(s[OffMute] != 0 ? 0 : (s[OffGain] - 1) * 100 / 120);
+            }
+        }
+
+        // 1 when the test signal through the channel's gain (0.5 dB steps from -60 dB) is above its
+        // limiter threshold (0.5 dB steps from -50 dB), else 0.
+        static byte OverThreshold(byte[] s)
+        {
+            return (byte)((s[OffGain] - 1) * 0.5 - 60 > s[OffDynamic + 3] * 0.5 - 50 ? 1 : 0);
         }
 
         // Reassembles frames like MainWindow.recByte: header 01 20 03, length, trailer 40 (a 01 that
@@ -403,7 +462,7 @@ namespace DeviceStandIn
                         ResetScenes();
                         break;
                     case 4:
-                        return MakeFrame(cmd, new byte[] { 0, 0 });
+                        return MakeFrame(cmd, new byte[] { OverThreshold(scenes[1]), OverThreshold(scenes[2]) });
                 }
             }
             // The remaining commands echo their payload.

@@ -66,11 +66,6 @@ namespace TELTENO
         public byte eq_gainindex;
         public byte eq_qfactorindex;
 
-        public EQEdit()
-        {
-            clearData();
-        }
-
         public void clearData()
         {
             eq_byPass = 0;

@@ -16,8 +16,7 @@ namespace CommLibrary
         /// </summary>
         public static void printAryByte(string label, byte[] data)
         {
-            string hex = data == null ? "" : BitConverter.ToString(data).Replace('-', ' ');
-            Debug.WriteLine(label + hex);
+            Debug.WriteLine(label + BitConverter.ToString(data).Replace('-', ' '));
         }
 
         /// <summary>

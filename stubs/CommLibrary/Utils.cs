@@ -41,8 +41,8 @@ namespace CommLibrary
         public static string bytesToString(byte[] data, int len)
         {
             int count = Math.Min(len, data.Length);
-            int end = Array.IndexOf(data, (byte)0, 0, Math.Max(count, 0));
-            return Encoding.ASCII.GetString(data, 0, end < 0 ? Math.Max(count, 0) : end);
+            int end = Array.IndexOf(data, (byte)0, 0, count);
+            return Encoding.ASCII.GetString(data, 0, end < 0 ? count : end);
         }
 
         /// <summary>

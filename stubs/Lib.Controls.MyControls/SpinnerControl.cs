@@ -163,8 +163,6 @@ namespace Lib.Controls
 
         private int Clamp(int v)
         {
-            if (Maximum < Minimum)
-                return Minimum;
             return Math.Max(Minimum, Math.Min(Maximum, v));
         }
 
@@ -193,8 +191,7 @@ namespace Lib.Controls
                 shownText.Text = currentValue.ToString(CultureInfo.InvariantCulture);
                 return;
             }
-            double[] table = KindTable();
-            double v = table[Math.Max(0, Math.Min(table.Length - 1, currentValue))];
+            double v = KindTable()[currentValue];
             switch (kind)
             {
                 case EQFragType.EQ_Freq:

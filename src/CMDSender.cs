@@ -653,7 +653,7 @@ namespace TELTENO
         public static void sendCMD_DeletePreset(byte presetType, byte presetindex)
         {
             int dataLengh = 16;
-            LCommand cmd = new LCommand(dataLengh, 0x09);
+            LCommand cmd = new LCommand(dataLengh, 0x62);
             cmd.ID_Machine = 0x16;
             cmd.Device_ID = 0x1000;
             byte[] tdata = new byte[dataLengh];

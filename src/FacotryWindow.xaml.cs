@@ -1010,7 +1010,7 @@ namespace TELTENO {
 	   }
 	   /// <summary>
 	   /// This receiver is static and shared by every instance. Each constructed window adds
-	   /// another handler to it in its constructor.
+	   /// another handler to it in its constructor and removes it when closed.
 	   /// </summary>
 	   static CommLibrary.MessageReceiver WindowMsg_recevier = new CommLibrary.MessageReceiver ( "FacotryWindow" , "FactoryUpdateWindow" );
 
@@ -1029,6 +1029,7 @@ namespace TELTENO {
 	   }
 
 	   private void MetroWindow_Closed ( object sender, System.EventArgs e ) {
+		   WindowMsg_recevier.WndProc -= new EventHandler<CommLibrary.MessageEventArgs> ( WindowMsg_recevierWndProc );
 	   }
 
 	   private void passwordsetting_Click ( object sender, RoutedEventArgs e ) {

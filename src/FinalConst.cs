@@ -76,7 +76,7 @@ namespace TELTENO
         public const int FMSG_ChanelPhase = 263;
         public const int FMSG_ChanelMeter = 264;
         public const int FMSG_FactoryReset = 265;
-        public const int FMSG_PowerChanelMeter = 265;
+        public const int FMSG_PowerChanelMeter = 266;
         public const int FMSG_NoteConnectStatus = 272;
 
         public const double CWidth_Module = 150d;

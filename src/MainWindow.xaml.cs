@@ -618,7 +618,7 @@ namespace TELTENO
                 if (module.iTag == index)
                     break;
             }
-            return module;
+            return module != null && module.iTag == index ? module : null;
         }
         public void setCurrentIPDeviceName(String strName)
         {

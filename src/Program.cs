@@ -23,7 +23,7 @@ namespace TELTENO
             var path = assemblyName.Name + ".dll";
             // Satellite assemblies are looked up under a culture folder. For example, culture "de"
             // and name "X" give "de\X.dll".
-            if (assemblyName.CultureInfo.Equals(System.Globalization.CultureInfo.InvariantCulture) == false)
+            if (assemblyName.CultureInfo != null && assemblyName.CultureInfo.Equals(System.Globalization.CultureInfo.InvariantCulture) == false)
             {
                 path = String.Format(@"{0}\{1}", assemblyName.CultureInfo, path);
             }

@@ -40,6 +40,7 @@ namespace TELTENO.Tests
                 Sent(() => CMDSender.sendCMD_InvertPhase(0, 1), FinalConst.CMD_Invert, 0, 1),
                 Sent(() => CMDSender.sendCMD_ChangeDeviceName(name), FinalConst.CMD_WrDevInfo, name),
                 Sent(() => CMDSender.sendCMD_LoadFilePreset_ToDevice(preset), FinalConst.CMD_LoadFile_ToDevice, preset),
+                Sent(() => CMDSender.sendCMD_DeletePreset(1, 3), FinalConst.CMD_Delete_Preset, 1, 3),
             };
             foreach (Tuple<Action, byte[]> command in commands)
             {

@@ -1,9 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
-using TELTENO;
 using System.Diagnostics;
 using CommLibrary;
-using TELTENO.Model;
 using TELTENO.Model.PreAmp;
 
 
@@ -23,13 +21,11 @@ namespace TELTENO
         {
             // A command without payload is 14 bytes of frame. Commands with data add their payload
             // length: 15 for one byte, 16 for two.
-            int dataLengh = 14;
-            LCommand cmd = new LCommand(dataLengh, 0x73);
-            cmd.ID_Machine = 0x16;
-            // 4096 is the same value as the 0x1000 written in the other commands.
-            cmd.Device_ID = 4096;
-            byte[] tdata = new byte[dataLengh];
-            tdata = cmd.getPackage_withoutDataArray();
+            int dataLengh = FinalConst.MIN_LEN_PACK;
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_ResetSetting);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
+            byte[] tdata = cmd.getPackage_withoutDataArray();
             // Checksum: XOR of every byte except the one at dataLengh - 2, which then receives the
             // result. Skipping that slot keeps whatever getPackage left there out of the sum. For
             // a 14-byte packet, byte 12 = b0 ^ b1 ^ ... ^ b11 ^ b13.
@@ -57,12 +53,11 @@ namespace TELTENO
         {
             // A null data array throws here before anything is sent. An empty array gives the same
             // 14-byte length as a command without payload.
-            int dataLengh = 14 + data.Length;
-            LCommand cmd = new LCommand(dataLengh, 0x6e);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 4096;
-            byte[] tdata = new byte[dataLengh];
-            tdata = cmd.getPackage_withDataArray(data);
+            int dataLengh = FinalConst.MIN_LEN_PACK + data.Length;
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_ChangePassword);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
+            byte[] tdata = cmd.getPackage_withDataArray(data);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -82,12 +77,11 @@ namespace TELTENO
 
         public static void sendCMD_readDevices(Cilent sender)
         {
-            int dataLengh =  14 ;
-            LCommand cmd = new LCommand(dataLengh, 0x59);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 4096;
-            byte[] tdata = new byte[dataLengh];
-            tdata = cmd.getPackage_withoutDataArray();
+            int dataLengh = FinalConst.MIN_LEN_PACK;
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_RdDevInfo);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
+            byte[] tdata = cmd.getPackage_withoutDataArray();
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -109,13 +103,12 @@ namespace TELTENO
         public static void sendCMD_Limiter(byte limitStatus)
         {
             int dataLengh = 15;
-            LCommand cmd = new LCommand(dataLengh, 0x04);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 0x1000;
-            byte[] tdata = new byte[dataLengh];
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_LimiterLed);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
             byte[] data = new byte[1];
             data[0] = limitStatus;
-            tdata = cmd.getPackage_withDataArray(data);
+            byte[] tdata = cmd.getPackage_withDataArray(data);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -133,12 +126,11 @@ namespace TELTENO
         /**************Read device for recall current settings************/
         public static void sendCMD_readDevices()
         {
-            int dataLengh = 14;
-            LCommand cmd = new LCommand(dataLengh, 0x59);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 4096;
-            byte[] tdata = new byte[dataLengh];
-            tdata = cmd.getPackage_withoutDataArray();
+            int dataLengh = FinalConst.MIN_LEN_PACK;
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_RdDevInfo);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
+            byte[] tdata = cmd.getPackage_withoutDataArray();
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -156,14 +148,13 @@ namespace TELTENO
         public static void sendCMD_PowerMeter(byte mstatus)
         {
             int dataLengh = 15;
-            LCommand cmd = new LCommand(dataLengh, 0x0c);
-            cmd.ID_Machine = 0x16;
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_PowerMeter);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
             // Unlike every other command here, the power meter packet carries Device_ID zero.
             cmd.Device_ID = 0x00;
-            byte[] tdata = new byte[dataLengh];
             byte[] data = new byte[1];
             data[0] = mstatus;
-            tdata = cmd.getPackage_withDataArray(data);
+            byte[] tdata = cmd.getPackage_withDataArray(data);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -183,14 +174,13 @@ namespace TELTENO
         public static void sendCMD_Recall(byte chindex)
         {
             int dataLengh = 15;
-            LCommand cmd = new LCommand(dataLengh, 0x5c);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 0x1000;
-            byte[] tdata = new byte[dataLengh];
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_Recall);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
 
             byte[] data = new byte[1];
             data[0] = chindex;
-            tdata = cmd.getPackage_withDataArray(data);
+            byte[] tdata = cmd.getPackage_withDataArray(data);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -209,12 +199,11 @@ namespace TELTENO
         /***********Ack**********/
         public static void sendCMD_Ack()
         {
-            int dataLengh = 14;
-            LCommand cmd = new LCommand(dataLengh, 0x52);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 0x1000;
-            byte[] tdata = new byte[dataLengh];
-            tdata = cmd.getPackage_withoutDataArray();
+            int dataLengh = FinalConst.MIN_LEN_PACK;
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_Get_ACK);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
+            byte[] tdata = cmd.getPackage_withoutDataArray();
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -236,15 +225,14 @@ namespace TELTENO
         {
             // 14 bytes of frame plus the 2-byte payload: channel, then mute state.
             int dataLengh = 16;
-            LCommand cmd = new LCommand(dataLengh, 0x65);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 0x1000;
-            byte[] tdata = new byte[dataLengh];
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_Mute);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
 
             byte[] data = new byte[2];
             data[0] = chindex;
             data[1] = mute;
-            tdata = cmd.getPackage_withDataArray(data);
+            byte[] tdata = cmd.getPackage_withDataArray(data);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -263,15 +251,14 @@ namespace TELTENO
         public static void sendCMD_EQ_AllByPas(byte chindex, byte allByPas)
         {
             int dataLengh = 16;
-            LCommand cmd = new LCommand(dataLengh, 0x09);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 0x1000;
-            byte[] tdata = new byte[dataLengh];
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_EQ_ALL_Bypass);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
 
             byte[] data = new byte[2];
             data[0] = chindex;
             data[1] = allByPas;
-            tdata = cmd.getPackage_withDataArray(data);
+            byte[] tdata = cmd.getPackage_withDataArray(data);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -292,15 +279,14 @@ namespace TELTENO
         public static void sendCMD_EQ_HPFLPF_ByPass(byte chindex, byte allByPas)
         {
             int dataLengh = 16;
-            LCommand cmd = new LCommand(dataLengh, 0x08);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 0x1000;
-            byte[] tdata = new byte[dataLengh];
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_HLP_ALL_Bypass);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
 
             byte[] data = new byte[2];
             data[0] = chindex;
             data[1] = allByPas;
-            tdata = cmd.getPackage_withDataArray(data);
+            byte[] tdata = cmd.getPackage_withDataArray(data);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -320,15 +306,14 @@ namespace TELTENO
         public static void sendCMD_Gain(byte chindex, byte mgain)
         {
             int dataLengh = 16;
-            LCommand cmd = new LCommand(dataLengh, 0x42);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 0x1000;
-            byte[] tdata = new byte[dataLengh];
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_Gain);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
 
             byte[] data = new byte[2];
             data[0] = chindex;
             data[1] = mgain;
-            tdata = cmd.getPackage_withDataArray(data);
+            byte[] tdata = cmd.getPackage_withDataArray(data);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -350,16 +335,15 @@ namespace TELTENO
         public static void sendCMD_Delay(byte mdelay)
         {
             int dataLengh = 16;
-            LCommand cmd = new LCommand(dataLengh, 0x4a);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 0x1000;
-            byte[] tdata = new byte[dataLengh];
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_UserDelay);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
 
             // Both payload bytes carry the same delay value.
             byte[] data = new byte[2];
             data[0] = mdelay;
             data[1] = mdelay;
-            tdata = cmd.getPackage_withDataArray(data);
+            byte[] tdata = cmd.getPackage_withDataArray(data);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -379,17 +363,16 @@ namespace TELTENO
         public static void sendCMD_fDelay(byte chnum, byte delay)
         {
             int dataLengh = 16;
-            // sendCMD_FactoryDelay uses the same code 0x0f and the same two-byte layout, so both
+            // sendCMD_FactoryDelay uses the same code and the same two-byte layout, so both
             // build identical packets for the same arguments.
-            LCommand cmd = new LCommand(dataLengh, 0x0f);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 0x1000;
-            byte[] tdata = new byte[dataLengh];
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_FacotryDelay);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
 
             byte[] data = new byte[2];
             data[0] = chnum;
             data[1] = delay;
-            tdata = cmd.getPackage_withDataArray(data);
+            byte[] tdata = cmd.getPackage_withDataArray(data);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -411,12 +394,11 @@ namespace TELTENO
         {
             // The caller builds the whole EQ payload, and it is appended unchanged after the
             // frame. A null array throws before anything is sent.
-            int dataLengh = 14 + eqData.Length;
-            LCommand cmd = new LCommand(dataLengh, 0x46);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 0x1000;
-            byte[] tdata = new byte[dataLengh];
-            tdata = cmd.getPackage_withDataArray(eqData);
+            int dataLengh = FinalConst.MIN_LEN_PACK + eqData.Length;
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_EQ);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
+            byte[] tdata = cmd.getPackage_withDataArray(eqData);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -435,13 +417,12 @@ namespace TELTENO
 
         public static void sendCMD_HLPF(int chindex, byte[] hlpfData)
         {
-            int dataLengh = 14 + hlpfData.Length;
-            LCommand cmd = new LCommand(dataLengh, 0x07);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 0x1000;
-            byte[] tdata = new byte[dataLengh];
+            int dataLengh = FinalConst.MIN_LEN_PACK + hlpfData.Length;
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_HLP);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
 
-            tdata = cmd.getPackage_withDataArray(hlpfData);
+            byte[] tdata = cmd.getPackage_withDataArray(hlpfData);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -463,15 +444,14 @@ namespace TELTENO
         public static void sendCMD_EQFlat(int chindex)
         {
             int dataLengh = 15;
-            LCommand cmd = new LCommand(dataLengh, 0x54);
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_EQ_Flat);
 
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 0x1000;
-            byte[] tdata = new byte[dataLengh];
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
             byte[] data = new byte[1];
             // The cast keeps only the low byte, so 257 is sent as 1 and -1 as 255.
             data[0] = (byte)chindex;
-            tdata = cmd.getPackage_withDataArray(data);
+            byte[] tdata = cmd.getPackage_withDataArray(data);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -491,15 +471,14 @@ namespace TELTENO
         public static void sendCMD_InvertPhase(byte chindex, byte phase)
         {
             int dataLengh = 16;
-            LCommand cmd = new LCommand(dataLengh, 0x4d);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 0x1000;
-            byte[] tdata = new byte[dataLengh];
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_Invert);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
 
             byte[] data = new byte[2];
             data[0] = chindex;
             data[1] = phase;
-            tdata = cmd.getPackage_withDataArray(data);
+            byte[] tdata = cmd.getPackage_withDataArray(data);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -520,12 +499,11 @@ namespace TELTENO
         {
             // The name bytes are sent as given. Any length or padding rule has to be applied by
             // the caller.
-            int dataLengh = 14 + newName.Length;
-            LCommand cmd = new LCommand(dataLengh, 0x58);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 0x1000;
-            byte[] tdata = new byte[dataLengh];
-            tdata = cmd.getPackage_withDataArray(newName);
+            int dataLengh = FinalConst.MIN_LEN_PACK + newName.Length;
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_WrDevInfo);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
+            byte[] tdata = cmd.getPackage_withDataArray(newName);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -544,13 +522,12 @@ namespace TELTENO
 
         public static void sendCMD_SavePresetWithName(byte[] factoryData)
         {
-            int dataLengh = 14 + factoryData.Length;
-            LCommand cmd = new LCommand(dataLengh, 0x10);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 0x1000;
-            byte[] tdata = new byte[dataLengh];
+            int dataLengh = FinalConst.MIN_LEN_PACK + factoryData.Length;
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_Save_Preset);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
 
-            tdata = cmd.getPackage_withDataArray(factoryData);
+            byte[] tdata = cmd.getPackage_withDataArray(factoryData);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -568,12 +545,11 @@ namespace TELTENO
         //CMD Limit Data
         public static void sendCMD_LimitData(byte[] LimitData)
         {
-            int dataLengh = 14 + LimitData.Length;
-            LCommand cmd = new LCommand(dataLengh, 0x05);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 0x1000;
-            byte[] tdata = new byte[dataLengh];
-            tdata = cmd.getPackage_withDataArray(LimitData);
+            int dataLengh = FinalConst.MIN_LEN_PACK + LimitData.Length;
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_Limiter);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
+            byte[] tdata = cmd.getPackage_withDataArray(LimitData);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -595,13 +571,12 @@ namespace TELTENO
         /// </summary>
         public static void sendCMD_LoadFilePreset_ToDevice(byte[] presetFile)
         {
-            int dataLengh = 14 + presetFile.Length;
+            int dataLengh = FinalConst.MIN_LEN_PACK + presetFile.Length;
 
-            LCommand cmd = new LCommand(dataLengh, 0x5d);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 0x1000;
-            byte[] tdata = new byte[dataLengh];
-            tdata = cmd.getPackage_withDataArray(presetFile);
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_LoadFile_ToDevice);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
+            byte[] tdata = cmd.getPackage_withDataArray(presetFile);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -622,15 +597,14 @@ namespace TELTENO
         public static void sendCMD_FactoryDelay(byte chindex, byte delayt)
         {
             int dataLengh = 16;
-            LCommand cmd = new LCommand(dataLengh, 0x0f);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 0x1000;
-            byte[] tdata = new byte[dataLengh];
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_FacotryDelay);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
 
             byte[] data = new byte[2];
             data[0] = chindex;
             data[1] = delayt;
-            tdata = cmd.getPackage_withDataArray(data);
+            byte[] tdata = cmd.getPackage_withDataArray(data);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -653,15 +627,14 @@ namespace TELTENO
         public static void sendCMD_DeletePreset(byte presetType, byte presetindex)
         {
             int dataLengh = 16;
-            LCommand cmd = new LCommand(dataLengh, 0x62);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 0x1000;
-            byte[] tdata = new byte[dataLengh];
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_Delete_Preset);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
 
             byte[] data = new byte[2];
             data[0] = presetType;
             data[1] = presetindex;
-            tdata = cmd.getPackage_withDataArray(data);
+            byte[] tdata = cmd.getPackage_withDataArray(data);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {
@@ -683,15 +656,14 @@ namespace TELTENO
         public static void sendCMD_LoadPreset_FromDev_List(byte presetType, byte presetindex)
         {
             int dataLengh = 16;
-            LCommand cmd = new LCommand(dataLengh, 0x11);
-            cmd.ID_Machine = 0x16;
-            cmd.Device_ID = 0x1000;
-            byte[] tdata = new byte[dataLengh];
+            LCommand cmd = new LCommand(dataLengh, FinalConst.CMD_Load_Preset_OnDevList);
+            cmd.ID_Machine = FinalConst.ID_MACHINE;
+            cmd.Device_ID = FinalConst.ID_LOCAL;
 
             byte[] data = new byte[2];
             data[0] = presetType;
             data[1] = presetindex;
-            tdata = cmd.getPackage_withDataArray(data);
+            byte[] tdata = cmd.getPackage_withDataArray(data);
             byte verify = tdata[0];
             for (int i = 1; i < dataLengh; i++)
             {

@@ -23,7 +23,7 @@ namespace TELTENO
             scanIDtimer.Start();
             for (int i = 0; i < 3; i++)
             {
-                m_chEdit[i] = new CHEdit(10);
+                m_chEdit[i] = new CHEdit(FinalConst.USER_EQ_Max);
                 setUser_EQFlat(i);
             }
         }
@@ -76,7 +76,7 @@ namespace TELTENO
 
         public static byte factoryIsEnable = 1;
 
-        public static byte[] aryFactoryPreset = new byte[140];
+        public static byte[] aryFactoryPreset = new byte[FinalConst.LEN_SCENE_Factory];
 
         //密码定义
         public static byte[] lockPass = new byte[6];
@@ -127,13 +127,13 @@ namespace TELTENO
             switch (sdey)
             {
                 case StatusDelay.SDelay_Short:
-                    setCommuteCMDStatus(82);
+                    setCommuteCMDStatus(FinalConst.CMD_Get_ACK);
                     break;
                 case StatusDelay.SDelay_Mid:
-                    setCommuteCMDStatus(17);
+                    setCommuteCMDStatus(FinalConst.CMD_Load_Preset_OnDevList);
                     break;
                 case StatusDelay.SDelay_Long:
-                    setCommuteCMDStatus(16);
+                    setCommuteCMDStatus(FinalConst.CMD_Save_Preset);
                     break;
                 default:
                     break;
@@ -143,42 +143,42 @@ namespace TELTENO
         public void setCommuteCMDStatus(int cmdAk)
         {
             m_ackCommuStatus.commuteStatus = cmdAk;
-            int di;
+            int ackCounter;
             switch (cmdAk)
             {
-                case 0x05:
-                case 0x07:
-                case 0x08:
-                case 0x09:
-                case 0x0C:
-                case 0x0D:
-                case 0x0F:
-                case 0x42:
-                case 0x46:
-                case 0x4a:
-                case 0x4D:
-                case 0x52:
-                case 0x54:
-                case 0x58:
-                case 0x59:
-                case 0x62:
-                case 0x65:
-                case 0x6b:
-                    di = 0x04;
+                case FinalConst.CMD_Limiter:
+                case FinalConst.CMD_HLP:
+                case FinalConst.CMD_HLP_ALL_Bypass:
+                case FinalConst.CMD_EQ_ALL_Bypass:
+                case FinalConst.CMD_PowerMeter:
+                case FinalConst.CMD_Meter:
+                case FinalConst.CMD_FacotryDelay:
+                case FinalConst.CMD_Gain:
+                case FinalConst.CMD_EQ:
+                case FinalConst.CMD_UserDelay:
+                case FinalConst.CMD_Invert:
+                case FinalConst.CMD_Get_ACK:
+                case FinalConst.CMD_EQ_Flat:
+                case FinalConst.CMD_WrDevInfo:
+                case FinalConst.CMD_RdDevInfo:
+                case FinalConst.CMD_Delete_Preset:
+                case FinalConst.CMD_Mute:
+                case FinalConst.CMD_Change_Serial_Number:
+                    ackCounter = 0x04;
                     break;
-                case 0x10:
-                case 0x5C:
-                case 0x5D:
-                    di = 0x06;
+                case FinalConst.CMD_Save_Preset:
+                case FinalConst.CMD_Recall:
+                case FinalConst.CMD_LoadFile_ToDevice:
+                    ackCounter = 0x06;
                     break;
-                case 0x11:
-                    di = 0x05;
+                case FinalConst.CMD_Load_Preset_OnDevList:
+                    ackCounter = 0x05;
                     break;
                 default:
                     return;
             }
        
-            this.m_ackCommuStatus.responseAckCounter = di;
+            this.m_ackCommuStatus.responseAckCounter = ackCounter;
 
 
         }
@@ -188,7 +188,7 @@ namespace TELTENO
         public void setUser_EQFlat(int chindex)
         {
             //获取图形EQ的数目  
-            int graphicNum = 10;
+            int graphicNum = FinalConst.USER_EQ_Max;
 
             // 将每段EQ恢复为平直
             for (byte i = 0; i != graphicNum; i++)
@@ -196,11 +196,11 @@ namespace TELTENO
                 m_chEdit[chindex].ma_eqEdit[i].eq_byPass = 0x00;
                 m_chEdit[chindex].ma_eqEdit[i].eq_Filterindex = 0;
                 m_chEdit[chindex].ma_eqEdit[i].eq_freqindex = FinalConst.inital_freq_ary[i];
-                m_chEdit[chindex].ma_eqEdit[i].eq_gainindex = 36;
-                m_chEdit[chindex].ma_eqEdit[i].eq_qfactorindex = 0x23;
+                m_chEdit[chindex].ma_eqEdit[i].eq_gainindex = FinalConst.Inital_Gain_index;
+                m_chEdit[chindex].ma_eqEdit[i].eq_qfactorindex = FinalConst.Inital_QV_index;
             }
 
-            m_chEdit[chindex].chanelGain = 0x78;
+            m_chEdit[chindex].chanelGain = FinalConst.Initial_UserGainIndex;
             if (chindex == 0x01)
             {
                 m_chEdit[1].dynEdit.dyn_attack = 0x0A;
@@ -217,73 +217,73 @@ namespace TELTENO
         //获取每个段参数  
         public EQParam paramOfFlatEQ(int eindex, int chindex)
         {
-            EQParam param1 = new EQParam();
-            int num1 = m_chEdit[chindex].ma_eqEdit[eindex].eq_freqindex;
-            int indexforGain = 36;
+            EQParam param = new EQParam();
+            int freqindex = m_chEdit[chindex].ma_eqEdit[eindex].eq_freqindex;
+            int indexforGain = FinalConst.Inital_Gain_index;
             int qfactorindex = m_chEdit[chindex].ma_eqEdit[eindex].eq_qfactorindex;
-            int num5 = m_chEdit[chindex].ma_eqEdit[eindex].eq_Filterindex;
+            int filterindex = m_chEdit[chindex].ma_eqEdit[eindex].eq_Filterindex;
             byte bypassindex = (m_chEdit[chindex].ma_eqEdit[eindex].eq_byPass);
-            param1.Freq = FFTConstaint.FreqTable[num1];
-            param1.Gain = FFTConstaint.EqGain[indexforGain];
+            param.Freq = FFTConstaint.FreqTable[freqindex];
+            param.Gain = FFTConstaint.EqGain[indexforGain];
             if (!(eindex < (FFTConstaint.CEQ_MAX - 2)))
             {
 
-                param1.QValue = DefaultQfactor;
+                param.QValue = DefaultQfactor;
             }
             else
             {
-                param1.QValue = StrValueTables.QVFactorTable[qfactorindex];
+                param.QValue = StrValueTables.QVFactorTable[qfactorindex];
             }
 
 
             if ((eindex >= 0) && (eindex < (FFTConstaint.CEQ_MAX - 2)))
             {
-                param1.TypeFilter = num5 + 1;
+                param.TypeFilter = filterindex + 1;
             }
             else
             {
-                param1.TypeFilter = 0;
+                param.TypeFilter = 0;
             }
-            param1.ByPass = bypassindex;
-            return param1;
+            param.ByPass = bypassindex;
+            return param;
         }
 
 
         //获取每个段参数  
         public EQParam paramOfEQ(int eindex, int chindex)
         {
-            EQParam param1 = new EQParam();
-            int num1 = m_chEdit[chindex].ma_eqEdit[eindex].eq_freqindex;
-            int indexforGain = Convert.ToInt32(m_chEdit[chindex].ma_eqEdit[eindex].eq_gainindex);
-            int qfactorindex = Convert.ToInt32(m_chEdit[chindex].ma_eqEdit[eindex].eq_qfactorindex);
-            int num5 = m_chEdit[chindex].ma_eqEdit[eindex].eq_Filterindex;
+            EQParam param = new EQParam();
+            int freqindex = m_chEdit[chindex].ma_eqEdit[eindex].eq_freqindex;
+            int indexforGain = m_chEdit[chindex].ma_eqEdit[eindex].eq_gainindex;
+            int qfactorindex = m_chEdit[chindex].ma_eqEdit[eindex].eq_qfactorindex;
+            int filterindex = m_chEdit[chindex].ma_eqEdit[eindex].eq_Filterindex;
             byte bypassindex = (m_chEdit[chindex].ma_eqEdit[eindex].eq_byPass);
-            param1.Freq = FFTConstaint.FreqTable[num1];
-            param1.Gain = FFTConstaint.EqGain[indexforGain];
+            param.Freq = FFTConstaint.FreqTable[freqindex];
+            param.Gain = FFTConstaint.EqGain[indexforGain];
             if (!(eindex < (FFTConstaint.CEQ_MAX - 2)))
             {
 
-                param1.QValue = DefaultQfactor;
+                param.QValue = DefaultQfactor;
             }
             else
             {
-                param1.QValue = StrValueTables.QVFactorTable[qfactorindex];
+                param.QValue = StrValueTables.QVFactorTable[qfactorindex];
             }
 
 
             if ((eindex >= 0) && (eindex < (FFTConstaint.CEQ_MAX - 2)))
             {
-                param1.TypeFilter = num5 + 1;
+                param.TypeFilter = filterindex + 1;
             }
             else
             {
-                FFTConstaint.XoverType xtype = (FFTConstaint.XoverType)num5;
-                num5 = FFTConstaint.getFilterWithType(xtype);
-                Debug.WriteLine("param eq HLPF filter orignal filter is {0}  after conver to filter is  {1}", xtype, num5);
-                param1.TypeFilter = num5;
+                FFTConstaint.XoverType xtype = (FFTConstaint.XoverType)filterindex;
+                filterindex = FFTConstaint.getFilterWithType(xtype);
+                Debug.WriteLine("param eq HLPF filter orignal filter is {0}  after conver to filter is  {1}", xtype, filterindex);
+                param.TypeFilter = filterindex;
             }
-            param1.ByPass = bypassindex;
-            return param1;
+            param.ByPass = bypassindex;
+            return param;
         }
 
         public void iReadHLPF(List<byte> data)
@@ -321,7 +321,7 @@ namespace TELTENO
             m_chEdit[deviceId].ma_eqEdit[eqno].eq_Filterindex = (byte)(fileterType - 1);
             m_chEdit[deviceId].ma_eqEdit[eqno].eq_freqindex = tempFreq;
             m_chEdit[deviceId].ma_eqEdit[eqno].eq_qfactorindex = qIndex;
-            m_chEdit[deviceId].ma_eqEdit[eqno].eq_gainindex = (byte)(72 - temp_gain);
+            m_chEdit[deviceId].ma_eqEdit[eqno].eq_gainindex = (byte)(FinalConst.EQ_Gain_NUMAx - temp_gain);
             m_chEdit[deviceId].ma_eqEdit[eqno].eq_byPass = bypass;
         }
 
@@ -377,7 +377,7 @@ namespace TELTENO
                     ret.Add((byte)(temFreq % 100));
                     ret.Add(c.ma_eqEdit[i].eq_qfactorindex);
 
-                    ret.Add((byte)(72 - c.ma_eqEdit[i].eq_gainindex));
+                    ret.Add((byte)(FinalConst.EQ_Gain_NUMAx - c.ma_eqEdit[i].eq_gainindex));
                     ret.Add(c.ma_eqEdit[i].eq_byPass);
 
                 }
@@ -426,7 +426,7 @@ namespace TELTENO
 
             ret[5] = (byte)(m_chEdit[chindex].ma_eqEdit[eindex].eq_qfactorindex);
 
-            ret[6] = (byte)(72 - m_chEdit[chindex].ma_eqEdit[eindex].eq_gainindex);
+            ret[6] = (byte)(FinalConst.EQ_Gain_NUMAx - m_chEdit[chindex].ma_eqEdit[eindex].eq_gainindex);
 
 
             ret[7] = (byte)(m_chEdit[chindex].ma_eqEdit[eindex].eq_byPass);
@@ -477,7 +477,7 @@ namespace TELTENO
         //发送预设文件  
         public static void sendLoadFilePreset_toDeivce(int chindex)
         {
-            byte[] memory = new byte[70];
+            byte[] memory = new byte[FinalConst.LEN_SCENE_User];
 
             if (chindex == 1)
             {
@@ -486,7 +486,7 @@ namespace TELTENO
             }
             else if (chindex == 2)
             {
-                Array.Copy(aryFactoryPreset, aryFactoryPreset.Length / 2, memory, 0, 70); //len
+                Array.Copy(aryFactoryPreset, aryFactoryPreset.Length / 2, memory, 0, FinalConst.LEN_SCENE_User); //len
                 CMDSender.sendCMD_LoadFilePreset_ToDevice(memory);
             }
             coreData.setComnuteCMDStatusFlag(StatusDelay.SDelay_Long);
@@ -556,7 +556,7 @@ namespace TELTENO
                     ce.ma_eqEdit[i].eq_Filterindex = (byte)(pdata[index++] - 1);
                     ce.ma_eqEdit[i].eq_freqindex = pdata[index++] * 100 + pdata[index++];
                     ce.ma_eqEdit[i].eq_qfactorindex = pdata[index++];
-                    ce.ma_eqEdit[i].eq_gainindex = (byte)(72 - pdata[index++]);
+                    ce.ma_eqEdit[i].eq_gainindex = (byte)(FinalConst.EQ_Gain_NUMAx - pdata[index++]);
                     ce.ma_eqEdit[i].eq_byPass = pdata[index++];
 
                 }

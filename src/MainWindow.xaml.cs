@@ -31,7 +31,7 @@ namespace TELTENO
     public partial class MainWindow : MetroWindow
     {
         CDeviceInfo devinfo = new CDeviceInfo();
-        private static byte[] m_deviceName = new byte[16];
+        private static byte[] m_deviceName = new byte[FinalConst.LEN_DeviceName];
         private static List<byte> m_recCmd = new List<byte>();
         public int currentIPIndex = -1;
 
@@ -90,13 +90,12 @@ namespace TELTENO
 
         private void GainSlider_OnKaCs_SliderValueChanged(object sender, int value)
         {
-            int nvalue = value;
             Cs_Slider slider = sender as Cs_Slider;
             switch (slider.iTag)
             {
                 case 0:
                     byte gchindex = 0;
-                    byte gain = (byte)nvalue;
+                    byte gain = (byte)value;
                     XCoreData.m_chEdit[gchindex].chanelGain = gain;
                     Debug.WriteLine("slider .....channel gain is slider change with gain:  {0}", gain);
                     if (XCoreData.coreData.isConnected)
@@ -109,14 +108,14 @@ namespace TELTENO
                     }
                     else
                     {
-                        Debug.WriteLine("slider ....channel gain is : {0}", nvalue);
-                        userFFT.masterGainI = updateGain(nvalue, true);
+                        Debug.WriteLine("slider ....channel gain is : {0}", value);
+                        userFFT.masterGainI = updateGain(value, true);
                         userFFT.Redraw();
                     }
                     break;
                 case 1:
                     int dchindex = 0;
-                    XCoreData.m_chEdit[dchindex].channelDelay = (byte)nvalue;
+                    XCoreData.m_chEdit[dchindex].channelDelay = (byte)value;
                     if (XCoreData.coreData.isConnected)
                     {
                         if (XCoreData.coreData.isReady)
@@ -127,7 +126,7 @@ namespace TELTENO
                     }
                     else
                     {
-                        updateDelay(nvalue, true);
+                        updateDelay(value, true);
                     }
                     break;
             }
@@ -197,7 +196,7 @@ namespace TELTENO
                 Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new System.Threading.ThreadStart(delegate()
                 {
                     stopConnect();
-                    CMDSender.sendMsgWithoutData("FacotryWindow", 1033, 272, 1);
+                    CMDSender.sendMsgWithoutData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, FinalConst.FMSG_NoteConnectStatus, 1);
                     Debug.WriteLine("listen ack timer check...to off line.....................................");
                 }));
             }
@@ -225,7 +224,7 @@ namespace TELTENO
             {
                 conLed.LedStatus = LED_Status.LED_Normal;
                 onListenBeginCheck = false;
-                CMDSender.sendMsgWithoutData("FacotryWindow", 1033, 272, 0);
+                CMDSender.sendMsgWithoutData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, FinalConst.FMSG_NoteConnectStatus, 0);
             }));
         }
         private void onCommuteConnected2(int indexSocket, String conIP, EventArgs e)
@@ -245,7 +244,7 @@ namespace TELTENO
                 CMDSender.sendCMD_Recall(0);
                 beginCheckWithAck();
                 // send cmd to factory check share data connected to factory from client cilent.
-                CMDSender.sendMsgWithoutData("FacotryWindow", 1033, 272, 0);
+                CMDSender.sendMsgWithoutData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, FinalConst.FMSG_NoteConnectStatus, 0);
             }));
         }
 
@@ -299,7 +298,7 @@ namespace TELTENO
 
                 CMDSender.sendCMD_readDevices();
                 // send cmd to factory check share data connected to factory from client cilent.
-                CMDSender.sendMsgWithoutData("FacotryWindow", 1033, 272, 0);
+                CMDSender.sendMsgWithoutData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, FinalConst.FMSG_NoteConnectStatus, 0);
             });
         }
 
@@ -310,7 +309,7 @@ namespace TELTENO
             {
                 conLed.LedStatus = LED_Status.LED_Normal;
                 onListenBeginCheck = false;
-                CMDSender.sendMsgWithoutData("FacotryWindow", 1033, 272, 0);
+                CMDSender.sendMsgWithoutData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, FinalConst.FMSG_NoteConnectStatus, 0);
             });
             Debug.WriteLine("client disconnnected ...........00000000000000000000000  ");
         }
@@ -496,7 +495,6 @@ namespace TELTENO
         public void stopScanUpdate()
         {
             ShowEnable();
-            int index = devScan.scanedIpList.Count;
         }
         public void startScanUpdate()
         {
@@ -582,7 +580,6 @@ namespace TELTENO
                 {
                     if (m_recCmd[CMD_LENS - 1] == 0x40)
                     {
-                        int chtagIndex = (m_recCmd[9] << 8) + m_recCmd[10];
                         {
                             try
                             {
@@ -639,25 +636,24 @@ namespace TELTENO
         {
             XCoreData.coreData.onLineCheckCounter = 0;
             int tagIndex = (Package[5] << 8) + Package[6];
-            int cmdsource = (Package[7] << 8) + Package[8];
             int cmdtype = (Package[9] << 8) + Package[10];
 
             {
                 Debug.WriteLine("CMD:" + cmdtype);
                 XCoreData.coreData.isConnected = true;
                 XCoreData.coreData.m_ackCommuStatus.resetComuniStatus();
-                if (tagIndex == 22)
+                if (tagIndex == FinalConst.ID_MACHINE)
                 {
                     switch (cmdtype)
                     {
-                        case 115:
+                        case FinalConst.CMD_ResetSetting:
                             if (XCoreData.ReceiveReset == true)
                             {
                                 dtInvoke(new updateDo(() => { MessageBox.Show(WPFLocalization.LocalizationManager.ResourceManager.GetString("succhaReset"), WPFLocalization.LocalizationManager.ResourceManager.GetString("Warning1")); }));
                                 XCoreData.ReceiveReset = false;
                             }
                             break;
-                        case 110:
+                        case FinalConst.CMD_ChangePassword:
                             int Temp = 11;
                             for (int i = 0; i < 6; i++)
                             {
@@ -668,19 +664,19 @@ namespace TELTENO
 
                             break;
 
-                        case 88:
+                        case FinalConst.CMD_WrDevInfo:
                             string devName = "";
                             IPProces.printAryByte("write readDevinfo", Package.ToArray());
-                            byte[] devbyteaddr = new byte[16];
+                            byte[] devbyteaddr = new byte[FinalConst.LEN_DeviceName];
                             int valueIndex = 11;
-                            System.Array.Clear(devbyteaddr, 0, 16);
-                            for (int i = 0; i < 16; i++)
+                            System.Array.Clear(devbyteaddr, 0, FinalConst.LEN_DeviceName);
+                            for (int i = 0; i < FinalConst.LEN_DeviceName; i++)
                                 devbyteaddr[i] = Package[valueIndex++];
 
-                            devName = UtilCover.bytesToString(devbyteaddr, 16);
+                            devName = UtilCover.bytesToString(devbyteaddr, FinalConst.LEN_DeviceName);
                             Debug.WriteLine("receive device name is  {0}", devName);
 
-                            devinfo.devProv.strDevName = UtilCover.bytesToString(devbyteaddr, 16);
+                            devinfo.devProv.strDevName = UtilCover.bytesToString(devbyteaddr, FinalConst.LEN_DeviceName);
                             Debug.WriteLine("read Device info now.............");
                             Debug.WriteLine(devinfo.getDevInfo());
                             this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (ThreadStart)delegate()
@@ -689,20 +685,20 @@ namespace TELTENO
                                 setCurrentIPDeviceName(devName);
                             });
                             break;
-                        case 89:
+                        case FinalConst.CMD_RdDevInfo:
                             int workHours = (Package[11] << 8) + Package[12];
                             devinfo.workedHours = workHours;
                             devinfo.burnedCount = Package[13];
-                            byte[] devbytename = new byte[16];
+                            byte[] devbytename = new byte[FinalConst.LEN_DeviceName];
                             int Temp2 = 14;
-                            System.Array.Clear(devbytename, 0, 16);
-                            for (int i = 0; i < 16; i++)
+                            System.Array.Clear(devbytename, 0, FinalConst.LEN_DeviceName);
+                            for (int i = 0; i < FinalConst.LEN_DeviceName; i++)
                             {
                                 devbytename[i] = Package[Temp2];
                                 Temp2++;
                                 IPProces.printAryByte("devicename byte: ", devbytename);
                             }
-                            string devName2 = UtilCover.bytesToString(devbytename, 16);
+                            string devName2 = UtilCover.bytesToString(devbytename, FinalConst.LEN_DeviceName);
                             Debug.WriteLine("\nreceive device name is  " + devName2);
                             devinfo.devProv.strDevName = devName2;
                             Debug.WriteLine("\nread Device info now.............");
@@ -716,7 +712,7 @@ namespace TELTENO
                                 Debug.WriteLine("after readDeviceinfo ,begin sendcmd recall 0 channel now...");
                             });
                             break;
-                        case 66:
+                        case FinalConst.CMD_Gain:
                             int tagu = Package[11];
                             XCoreData.m_chEdit[tagu].chanelGain = (byte)(Package[12] - 1);
                             Debug.WriteLine("recevie and proces gain now..gain is : {0} chindex is {1}", Package[12], tagu);
@@ -726,13 +722,13 @@ namespace TELTENO
                             }
                             else
                             {
-                                CMDSender.sendMsgWithoutData("FacotryWindow", 1033, 261, tagu);
+                                CMDSender.sendMsgWithoutData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, FinalConst.FMSG_ChanelGain, tagu);
                             }
                             break;
-                        case 14:
+                        case FinalConst.CMD_UserMeter:
                             break;
                         
-                        case 12:
+                        case FinalConst.CMD_PowerMeter:
                             byte rchindex = Package[11];
                             if (rchindex == 0 && XCoreData.isNeedRecall == true)
                             {
@@ -744,7 +740,7 @@ namespace TELTENO
                                 }
                             }
                             break;
-                        case 13:
+                        case FinalConst.CMD_Meter:
                             var metervalue = Package[11];
                             dtInvoke(new updateDo(() =>
                             {
@@ -753,23 +749,23 @@ namespace TELTENO
                             }));
                             break;
                         // set all limiter value (limiter led status)
-                        case 4:
+                        case FinalConst.CMD_LimiterLed:
                             XCoreData.LimiterLed[0] = Package[11];
                             XCoreData.LimiterLed[1] = Package[12];
-                            CMDSender.sendMsgWithoutData("FacotryWindow", 1033, 4, 0);
+                            CMDSender.sendMsgWithoutData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, FinalConst.CMD_LimiterLed, 0);
                             Debug.WriteLine("CMD_LimiterLed command receive now....");
                             break;
-                        case 74:
+                        case FinalConst.CMD_UserDelay:
                             XCoreData.m_chEdit[0].channelDelay = Package[12];
                             updateUserDelay_fromData(true);
                             break;
                         // command from device , not user!! set up the channel value from 4 channel.
-                        case 15:
+                        case FinalConst.CMD_FacotryDelay:
                             int t = Package[11];
                             XCoreData.m_chEdit[t].channelDelay = Package[12];
-                            CMDSender.sendMsgWithoutData("FacotryWindow", 1033, 262, t);
+                            CMDSender.sendMsgWithoutData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, FinalConst.FMSG_ChanelDelay, t);
                             break;
-                        case 70:  //EQ
+                        case FinalConst.CMD_EQ:  //EQ
                             XCoreData.coreData.iReadUser_EQ(Package);
                             int eindex = Package[11];
                             int bextype = Package[12];
@@ -782,21 +778,21 @@ namespace TELTENO
                                 byte[] operta = new byte[2];
                                 operta[0] = (byte)bextype;
                                 operta[1] = (byte)eindex;
-                                CMDSender.sendMsgWithData("FacotryWindow", 1033, operta, 258, 0);
+                                CMDSender.sendMsgWithData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, operta, FinalConst.FMSG_EQ, 0);
                             }
                             break;
-                        case 84:
+                        case FinalConst.CMD_EQ_Flat:
                             {
                                 int flatcount = Package[11];
                                 if (flatcount == 0)
                                     updateEQFlat_fromDevice();
                                 else
                                 {
-                                    CMDSender.sendMsgWithoutData("FacotryWindow", 1033, 265, flatcount);
+                                    CMDSender.sendMsgWithoutData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, FinalConst.FMSG_FactoryReset, flatcount);
                                 }
                             }
                             break;
-                        case 7:
+                        case FinalConst.CMD_HLP:
                             {
                                 XCoreData.coreData.iReadHLPF(Package);
                                 int chindex = Package[11];
@@ -819,16 +815,16 @@ namespace TELTENO
                                     byte[] operta = new byte[2];
                                     operta[0] = (byte)hlpt;
                                     operta[1] = (byte)chindex;
-                                    CMDSender.sendMsgWithData("FacotryWindow", 1033, operta, 258, 0);
+                                    CMDSender.sendMsgWithData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, operta, FinalConst.FMSG_EQ, 0);
                                 }
                             }
                             break;
-                        case 5:
+                        case FinalConst.CMD_Limiter:
                             int lindex = Package[11];
                             XCoreData.coreData.iReadLimiter(Package);
-                            CMDSender.sendMsgWithoutData("FacotryWindow", 1033, 260, lindex);
+                            CMDSender.sendMsgWithoutData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, FinalConst.FMSG_Compressor, lindex);
                             break;
-                        case 77:
+                        case FinalConst.CMD_Invert:
                             int chtag = Package[11];
                             XCoreData.m_chEdit[chtag].chanelPhase = Package[12];
 
@@ -836,11 +832,11 @@ namespace TELTENO
                                 dtInvoke(new updateDo(() => { updatePhase(); }));
 
                             else
-                                CMDSender.sendMsgWithoutData("FacotryWindow", 1033, 263, chtag);
+                                CMDSender.sendMsgWithoutData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, FinalConst.FMSG_ChanelPhase, chtag);
                             break;
-                        case 8:
+                        case FinalConst.CMD_HLP_ALL_Bypass:
                             break;
-                        case 9:
+                        case FinalConst.CMD_EQ_ALL_Bypass:
                             int chindtag = Package[11];
                             XCoreData.m_chEdit[chindtag].eqAllBypas = Package[12];
                             if (chindtag == 0)
@@ -849,9 +845,9 @@ namespace TELTENO
                             }
 
                             break;
-                        case 101:
+                        case FinalConst.CMD_Mute:
                             int chindtag2 = Package[11];
-                            byte mute = (byte)Package[12];
+                            byte mute = Package[12];
                             XCoreData.m_chEdit[chindtag2].chanelMute = mute;
 
                             if (chindtag2 == 0)
@@ -863,10 +859,10 @@ namespace TELTENO
                             }
                             else
                             {
-                                CMDSender.sendMsgWithoutData("FacotryWindow", 1033, 257, chindtag2);
+                                CMDSender.sendMsgWithoutData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, FinalConst.FMSG_ChanelMute, chindtag2);
                             }
                             break;
-                        case 92:
+                        case FinalConst.CMD_Recall:
                             XCoreData.isNeedRecall = false;
                             byte chanelindex = Package[11];
                             IPProces.printAryByte("", Package.ToArray());
@@ -891,10 +887,10 @@ namespace TELTENO
                             }
                             else if (chanelindex == 2)
                             {
-                                CMDSender.sendMsgWithoutData("FacotryWindow", 1033, 153, 0);
+                                CMDSender.sendMsgWithoutData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, FinalConst.FMSG_RecallFinish, 0);
                             }
                             break;
-                        case 93:
+                        case FinalConst.CMD_LoadFile_ToDevice:
                             Debug.WriteLine(Package.Count);
                             Debug.WriteLine("recevie cmd loadfile to Device return.................");
                             XCoreData.coreData.iReadCurrentScene(Package.ToArray(), 11, false);
@@ -913,19 +909,19 @@ namespace TELTENO
                             }
                             else
                             {
-                                CMDSender.sendMsgWithoutData("FacotryWindow", 1033, 256, 0);
+                                CMDSender.sendMsgWithoutData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, FinalConst.FMSG_LoadFinish, 0);
                             }
 
                             break;
-                        case 16:
+                        case FinalConst.CMD_Save_Preset:
                             break;
-                        case 17:
+                        case FinalConst.CMD_Load_Preset_OnDevList:
                             break;
-                        case 82:
+                        case FinalConst.CMD_Get_ACK:
                             break;
-                        case 98:
+                        case FinalConst.CMD_Delete_Preset:
                             break;
-                        case 238:
+                        case FinalConst.CMD_IAP:
                             break;
 
                     }
@@ -940,10 +936,10 @@ namespace TELTENO
         void updateDelayVisibility()
         {
             // update deely gui when recv cmd 
-            var yy = XCoreData.flaggaindelay == 1 ? Visibility.Visible : Visibility.Collapsed;
-            delay.Visibility = yy;
-            delayname.Visibility = yy;
-            edDelay.Visibility = yy;
+            var visibility = XCoreData.flaggaindelay == 1 ? Visibility.Visible : Visibility.Collapsed;
+            delay.Visibility = visibility;
+            delayname.Visibility = visibility;
+            edDelay.Visibility = visibility;
             Grid.SetColumnSpan(invert, XCoreData.flaggaindelay == 1 ? 2 : 1);
         }
 
@@ -1122,7 +1118,7 @@ namespace TELTENO
 
             cLocalIP.Content = IPProces.getIPAddress();
             refreshPage();
-            Title = "BRALAVEL " + "V1.0.9";
+            Title = "BRALAVEL " + FinalConst.VER;
         }
 
         public void updateDelay(int mdelay, bool upSlider)
@@ -1131,7 +1127,7 @@ namespace TELTENO
             string delaystr = "";
             DELAY_UNIT unit = dunit();
 
-            int nvalue = FinalConst.LimitValueByBounds(mdelay, 0, 170);
+            int nvalue = FinalConst.LimitValueByBounds(mdelay, 0, FinalConst.MAX_Delay);
 
             float rat = 0;
             switch (unit)
@@ -1348,7 +1344,7 @@ namespace TELTENO
         {
             this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (ThreadStart)delegate()
             {
-                for (int i = 0; i < 10; i++)
+                for (int i = 0; i < FinalConst.USER_EQ_Max; i++)
                     updateEQ_GUI_fromCoreData(i);
             });
         }
@@ -1356,10 +1352,10 @@ namespace TELTENO
 
         public void sendstrDevname(String strDevName)
         {
-            byte[] tt = UtilCover.stringToBytes(strDevName, 16);
-            byte[] send = new byte[16];
-            System.Array.Clear(send, 0, 16);
-            System.Array.Copy(tt, send, tt.Length);
+            byte[] nameBytes = UtilCover.stringToBytes(strDevName, FinalConst.LEN_DeviceName);
+            byte[] send = new byte[FinalConst.LEN_DeviceName];
+            System.Array.Clear(send, 0, FinalConst.LEN_DeviceName);
+            System.Array.Copy(nameBytes, send, nameBytes.Length);
 
             if (XCoreData.coreData.isConnected)
                 CMDSender.sendCMD_ChangeDeviceName(send);
@@ -1385,14 +1381,13 @@ namespace TELTENO
         private void msRadio_Click(object sender, RoutedEventArgs e)
         {
             var msRadio = sender as RadioButton;
-            string strval = msRadio.Name.Substring(msRadio.Name.Length - 1, 1);
             int nval = delaySlider.ValueNum;
             updateDelay(nval, false);
         }
 
         private void colBtn_Click(object sender, RoutedEventArgs e)
         {
-            CSwitcher sloverbtn = (CSwitcher)sender as CSwitcher;
+            CSwitcher sloverbtn = sender as CSwitcher;
             if (sloverbtn.IsSelected)
             {
                 sloverbtn.IsSelected = false;
@@ -1468,7 +1463,6 @@ namespace TELTENO
                 {
                     if (m_recCmd2[sockindex][CMD_LENS - 1] == 0x40)
                     {
-                        int chtagIndex = (m_recCmd2[sockindex][9] << 8) + m_recCmd2[sockindex][10];
                         {
                             verfiConvertData(sockindex, m_recCmd2[sockindex]);
 
@@ -1488,30 +1482,29 @@ namespace TELTENO
         private void verfiConvertData(int sockindex, List<byte> Package)
         {
             int tagIndex = (Package[5] << 8) + Package[6];
-            int cmdsource = (Package[7] << 8) + Package[8];
             int cmdtype = (Package[9] << 8) + Package[10];
             {
 
 
-                if (tagIndex == 22)
+                if (tagIndex == FinalConst.ID_MACHINE)
                 {
                     switch (cmdtype)
                     {
-                        case 89:
+                        case FinalConst.CMD_RdDevInfo:
 
                             Debug.WriteLine("FinalConst.CMD_RdDevInfo:");
                             string devName = "";
-                            byte[] devbyteaddr = new byte[16];
+                            byte[] devbyteaddr = new byte[FinalConst.LEN_DeviceName];
                             int valueIndex = 14;
-                            if (Package.Count >= valueIndex + 16)
+                            if (Package.Count >= valueIndex + FinalConst.LEN_DeviceName)
                             {
-                                System.Array.Clear(devbyteaddr, 0, 16);
-                                for (int i = 0; i < 16; i++)
+                                System.Array.Clear(devbyteaddr, 0, FinalConst.LEN_DeviceName);
+                                for (int i = 0; i < FinalConst.LEN_DeviceName; i++)
                                     devbyteaddr[i] = Package[valueIndex++];
                             }
                             IPProces.printAryByte("\nverify devicename byte: ", devbyteaddr);
 
-                            devName = UtilCover.bytesToString(devbyteaddr, 16);
+                            devName = UtilCover.bytesToString(devbyteaddr, FinalConst.LEN_DeviceName);
 
                             verifyDevinfo.devProv.strDevName = devName;
                             Debug.WriteLine(verifyDevinfo.getDevInfo());
@@ -1599,7 +1592,7 @@ namespace TELTENO
                             catch
                             { }
                             Debug.WriteLine("verifyClient:" + ipaddress);
-                            verifyDevice_AccesType = (Device_AccesType)devScan.scanedIpList[index].RouterStyle;
+                            verifyDevice_AccesType = devScan.scanedIpList[index].RouterStyle;
                             verifyClient[index].connectPort = 5000;
                             verifyClient[index].connect(ipaddress);
                         }
@@ -1613,7 +1606,7 @@ namespace TELTENO
                         catch
                         { }
                         Debug.WriteLine("verifyComClient:" + ipaddress);
-                        verifyDevice_AccesType = (Device_AccesType)devScan.scanedIpList[index].RouterStyle;
+                        verifyDevice_AccesType = devScan.scanedIpList[index].RouterStyle;
                         verifyComClient.conPort = 57600;
                         verifyComClient.connect(ipaddress);
                     }
@@ -1850,7 +1843,7 @@ namespace TELTENO
             {
                 string strpath = openDlg.FileName;
                 int flens = (int)IOBinaryOperation.fileLength(strpath);
-                if (flens == 70)
+                if (flens == FinalConst.LEN_SCENE_User)
                 {
                     byte[] userData = CommLibrary.IOBinaryOperation.readBinaryFile(strpath, flens);
                     XCoreData.coreData.iReadCurrentScene(userData, 0, false);// Analysis user presets
@@ -1898,7 +1891,7 @@ namespace TELTENO
             setConnectStatus(false);
             XCoreData.coreData.onLineCheckCounter = 0;
             refreshBtn.IsEnabled = false;
-            CMDSender.sendMsgWithoutData("FacotryWindow", 1033, 272, 1);
+            CMDSender.sendMsgWithoutData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, FinalConst.FMSG_NoteConnectStatus, 1);
 
             if (devTagList == null) devTagList = new List<int>();
             else
@@ -1938,12 +1931,12 @@ namespace TELTENO
 
         private void testPack_Click(object sender, RoutedEventArgs e)
         {
-            ko = !ko;
-            setSearchIndicator(ko);
+            testIndicatorOn = !testIndicatorOn;
+            setSearchIndicator(testIndicatorOn);
         }
 
         bool isSearching = false;
-        bool ko = false;
+        bool testIndicatorOn = false;
         private void Phase_Click(object sender, RoutedEventArgs e)
         {
             CSwitcher btn = sender as CSwitcher;

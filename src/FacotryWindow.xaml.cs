@@ -42,18 +42,16 @@ namespace TELTENO {
 	   }
 
 	   private void WindowMsg_recevierWndProc ( object sender, CommLibrary.MessageEventArgs e ) {
-		   // Message 1033 carries a COPYDATASTRUCT. preWph selects the action and preWpl carries
+		   // Facotry_MSG_Transfer carries a COPYDATASTRUCT. preWph selects the action and preWpl carries
 		   // the channel index, which the mute, limiter, phase, gain and delay cases use.
-		   if (e.Message == 1033u) {
+		   if (e.Message == FinalConst.Facotry_MSG_Transfer) {
 
-			   CommLibrary.COPYDATASTRUCT cds = new CommLibrary.COPYDATASTRUCT ( );
-			   Type mytype = cds.GetType ( );
-			   cds = (CommLibrary.COPYDATASTRUCT)Marshal.PtrToStructure ( e.lParam, mytype );
+			   CommLibrary.COPYDATASTRUCT cds = (CommLibrary.COPYDATASTRUCT)Marshal.PtrToStructure ( e.lParam, typeof ( CommLibrary.COPYDATASTRUCT ) );
 			   int index = cds.preWpl;
 			   System.Diagnostics.Debug.WriteLine ( cds.preWph );
 			   switch (cds.preWph) {
 
-				   case 256: {
+				   case FinalConst.FMSG_LoadFinish: {
 						   this.refreshPage ( );
 						   System.Diagnostics.Debug.WriteLine ( "loading finish now........................." );
 						   MessageBox.Show ( "Successful load finish from local preset file!" );
@@ -64,7 +62,7 @@ namespace TELTENO {
 						   }
 					   }
 					   break;
-				   case 258:{
+				   case FinalConst.FMSG_EQ:{
 
 						   // The payload is [band index, channel index]. The channel here
 						   // overrides preWpl for this case.
@@ -78,20 +76,20 @@ namespace TELTENO {
 						   fmyfft.drawOneEQ ( index, eindex );
 					   }
 					   break;
-				   case 259:{
+				   case FinalConst.FMSG_HLPF:{
 
 						   byte[] btarray = cds.getBitAry ();
 						   int eindex = btarray[0];
 						   index = btarray[1];
 						   System.Diagnostics.Debug.WriteLine ( "EQ receive eqindex {0} chindex {1} " , eindex ,index);
 						   updateEQ_GUI_fromCoreData ( eindex, index);
-						   // Unlike case 258, this case redraws every curve rather than only the
+						   // Unlike FMSG_EQ, this case redraws every curve rather than only the
 						   // changed band.
 						   fmyfft.drawEQ ();
 
 					   }
 					   break;
-				   case 153: {
+				   case FinalConst.FMSG_RecallFinish: {
 						   this.refreshPage ( );
 						   System.Diagnostics.Debug.WriteLine ( "recal 2 and update finish  now........................." );
 						   if (XCoreData.coreData.isConnected) {
@@ -99,46 +97,46 @@ namespace TELTENO {
 						   }
 					   }
 					   break;
-				   case 257: {
+				   case FinalConst.FMSG_ChanelMute: {
 						   this.updateMute ( index );
 					   }
 					   break;
-				   case 260: {
+				   case FinalConst.FMSG_Compressor: {
 						   this.updateCompressor ( index );
 					   }
 					   break;
-				   case 263: {
+				   case FinalConst.FMSG_ChanelPhase: {
 						   this.updatePhase ( index );
 					   }
 					   break;
-				   case 261: {
+				   case FinalConst.FMSG_ChanelGain: {
 						   this.updateChannelGain ( index, true );
 						   this.updateMasterGain ( );
 
 					   }
 					   break;
-				   case 262: {
+				   case FinalConst.FMSG_ChanelDelay: {
 						   this.updateChannelDelay ( index, true );
 
 					   }
 					   break;
 
-				   case 264: {
+				   case FinalConst.FMSG_ChanelMeter: {
 						   this.updateMeters ( );
 					   }
 					   break;
-				   case 272: {
+				   case FinalConst.FMSG_NoteConnectStatus: {
 						   System.Diagnostics.Debug.WriteLine ( "recevie mainwindow message note " );
 						   this.conLed.LedStatus = XCoreData.coreData.isConnected ? Lib.Controls.LED_Status.LED_Green : Lib.Controls.LED_Status.LED_Normal;
 					   }
 					   break;
-				   case 265: {
+				   case FinalConst.FMSG_FactoryReset: {
 						   System.Diagnostics.Debug.WriteLine ( "factory eq reset return now......" );
 						   this.refreshPage ( );
 					   }
 					   break;
 
-				   case 4: {
+				   case FinalConst.CMD_LimiterLed: {
 						   // The LED is green only when the limiter is not bypassed and its level
 						   // from the device is above zero. Channel 1 reads LimiterLed[0] and
 						   // channel 2 reads LimiterLed[1].
@@ -334,19 +332,19 @@ namespace TELTENO {
 		   string cbxTag = "";
 		   if (hplpType == 1) {
 
-			   spintag = String.Format ( "spinFreq_8" );
+			   spintag = "spinFreq_8";
 			   if (chindex == 2)
-				   spintag = String.Format ( "rspinFreq_8" );
-			   cbxTag = String.Format ( "cbxeqType8" );
+				   spintag = "rspinFreq_8";
+			   cbxTag = "cbxeqType8";
 			   if (chindex == 2)
-				   cbxTag = String.Format ( "rcbxeqType8" );
+				   cbxTag = "rcbxeqType8";
 		   } else if (hplpType == 0) {
-			   spintag = String.Format ( "spinFreq_9" );
+			   spintag = "spinFreq_9";
 			   if (chindex == 2)
-				   spintag = String.Format ( "rspinFreq_9" );
-			   cbxTag = String.Format ( "cbxeqType9" );
+				   spintag = "rspinFreq_9";
+			   cbxTag = "cbxeqType9";
 			   if (chindex == 2)
-				   cbxTag = String.Format ( "rcbxeqType9" );
+				   cbxTag = "rcbxeqType9";
 
 		   }
 		   // Channel 2 controls use an "r" prefix. A hplpType other than 0 or 1 leaves the names
@@ -608,8 +606,8 @@ namespace TELTENO {
 	   }
 
 	   private void updateLeft_RightMeter ( int meter1, int meter2 ) {
-		   this.leftMeter.posvalue = (int)meter1;
-		   this.rightMeter.posvalue = (int)meter2;
+		   this.leftMeter.posvalue = meter1;
+		   this.rightMeter.posvalue = meter2;
 
 
 
@@ -971,7 +969,7 @@ namespace TELTENO {
 			   int filelen = (int)CommLibrary.IOBinaryOperation.fileLength ( loadpath );
 			   // Only a file of exactly 140 bytes is accepted. Any other length is rejected
 			   // without changing the model.
-			   if (filelen == 140) {
+			   if (filelen == FinalConst.LEN_SCENE_Factory) {
 				   XCoreData.aryFactoryPreset = CommLibrary.IOBinaryOperation.readBinaryFile ( loadpath, filelen );
 				   // The file holds two scenes of equal size. The first half (bytes 0 to 69) and
 				   // the second half (from byte 70) are each read into the model.
@@ -1012,7 +1010,7 @@ namespace TELTENO {
 	   /// This receiver is static and shared by every instance. Each constructed window adds
 	   /// another handler to it in its constructor and removes it when closed.
 	   /// </summary>
-	   static CommLibrary.MessageReceiver WindowMsg_recevier = new CommLibrary.MessageReceiver ( "FacotryWindow" , "FactoryUpdateWindow" );
+	   static CommLibrary.MessageReceiver WindowMsg_recevier = new CommLibrary.MessageReceiver ( FinalConst.FactoryUpdateClass , "FactoryUpdateWindow" );
 
 	   private void resetLPFBtn_Click ( object sender, RoutedEventArgs e ) {
 		   Lib.Controls.CSwitcher cs = sender as Lib.Controls.CSwitcher;

@@ -1,5 +1,4 @@
 using MahApps.Metro.Controls;
-using System.Data;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -20,7 +19,7 @@ namespace TELTENO
         /// True only when every given string is exactly six characters; an empty argument list also
         /// returns true.
         /// </summary>
-        private bool checkStrinfsLenth(params string[] password)
+        private bool checkStringsLength(params string[] password)
         {
             for (int i = 0; i < password.Length; i++)
             {
@@ -35,7 +34,7 @@ namespace TELTENO
         {
             // Length is checked first, so a new password is only ever stored with exactly six
             // characters.
-            if (!(checkStrinfsLenth(new string[] { currentpassword.Password, newpassword.Password, confirmpassword.Password })))
+            if (!(checkStringsLength(currentpassword.Password, newpassword.Password, confirmpassword.Password)))
             {
                 MessageBox.Show(LocalizationManager.ResourceManager.GetString("incorrectpassword"));
                 return;

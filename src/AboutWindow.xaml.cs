@@ -16,7 +16,7 @@ namespace TELTENO
 		private void Window_Loaded(object sender, RoutedEventArgs e)
 		{
 			lbProduct.Content = "BRALAVEL ";
-			lbVersion.Content = "V1.0.9";
+			lbVersion.Content = FinalConst.VER;
 		}
 	}
 }

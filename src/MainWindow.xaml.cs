@@ -654,11 +654,11 @@ namespace TELTENO
                             }
                             break;
                         case FinalConst.CMD_ChangePassword:
-                            int Temp = 11;
+                            int passIndex = 11;
                             for (int i = 0; i < 6; i++)
                             {
-                                XCoreData.lockPass[i] = Package[Temp];
-                                Temp++;
+                                XCoreData.lockPass[i] = Package[passIndex];
+                                passIndex++;
                             }
                             dtInvoke(new updateDo(() => { MessageBox.Show(WPFLocalization.LocalizationManager.ResourceManager.GetString("succhaPass"), WPFLocalization.LocalizationManager.ResourceManager.GetString("Warning1")); }));
 
@@ -690,12 +690,12 @@ namespace TELTENO
                             devinfo.workedHours = workHours;
                             devinfo.burnedCount = Package[13];
                             byte[] devbytename = new byte[FinalConst.LEN_DeviceName];
-                            int Temp2 = 14;
+                            int nameIndex = 14;
                             System.Array.Clear(devbytename, 0, FinalConst.LEN_DeviceName);
                             for (int i = 0; i < FinalConst.LEN_DeviceName; i++)
                             {
-                                devbytename[i] = Package[Temp2];
-                                Temp2++;
+                                devbytename[i] = Package[nameIndex];
+                                nameIndex++;
                                 IPProces.printAryByte("devicename byte: ", devbytename);
                             }
                             string devName2 = UtilCover.bytesToString(devbytename, FinalConst.LEN_DeviceName);
@@ -713,16 +713,16 @@ namespace TELTENO
                             });
                             break;
                         case FinalConst.CMD_Gain:
-                            int tagu = Package[11];
-                            XCoreData.m_chEdit[tagu].chanelGain = (byte)(Package[12] - 1);
-                            Debug.WriteLine("recevie and proces gain now..gain is : {0} chindex is {1}", Package[12], tagu);
-                            if (tagu == 0)
+                            int gainchindex = Package[11];
+                            XCoreData.m_chEdit[gainchindex].chanelGain = (byte)(Package[12] - 1);
+                            Debug.WriteLine("recevie and proces gain now..gain is : {0} chindex is {1}", Package[12], gainchindex);
+                            if (gainchindex == 0)
                             {
                                 updateUserGain_fromData(true);
                             }
                             else
                             {
-                                CMDSender.sendMsgWithoutData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, FinalConst.FMSG_ChanelGain, tagu);
+                                CMDSender.sendMsgWithoutData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, FinalConst.FMSG_ChanelGain, gainchindex);
                             }
                             break;
                         case FinalConst.CMD_UserMeter:
@@ -761,9 +761,9 @@ namespace TELTENO
                             break;
                         // command from device , not user!! set up the channel value from 4 channel.
                         case FinalConst.CMD_FacotryDelay:
-                            int t = Package[11];
-                            XCoreData.m_chEdit[t].channelDelay = Package[12];
-                            CMDSender.sendMsgWithoutData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, FinalConst.FMSG_ChanelDelay, t);
+                            int delaychindex = Package[11];
+                            XCoreData.m_chEdit[delaychindex].channelDelay = Package[12];
+                            CMDSender.sendMsgWithoutData(FinalConst.FactoryUpdateClass, FinalConst.Facotry_MSG_Transfer, FinalConst.FMSG_ChanelDelay, delaychindex);
                             break;
                         case FinalConst.CMD_EQ:  //EQ
                             XCoreData.coreData.iReadUser_EQ(Package);
